@@ -1,0 +1,31 @@
+// Plays the client program's part: Example.exe HOST:PORT PATH USER PASSWORD
+using System;
+using KNmIlatiBD;
+
+
+namespace Example
+{
+    class Program
+    {
+        static void Main(string[] args)
+        {
+            KNmIlati servidor = new KNmIlati();
+            servidor.Set_Appserver(args[0], args[1]);
+            object datos;
+            string error;
+            int resultado = servidor.ProgramLogin(new object[] { args[2], args[3] }, out datos, out error);
+            Console.WriteLine("ProgramLogin: " + resultado + " " + string.Join(",", (object[])datos) + " " + error);
+            Console.WriteLine("BuscarFechaServidor: " + servidor.BuscarFechaServidor());
+            servidor.AsignaEmpresa(new object[] { "Empresa 1" });
+            servidor.Generic(new object[] { "nomina" }, out datos);
+            Console.WriteLine("Generic: " + string.Join(",", (object[])datos));
+            Console.WriteLine("AS_GetProviderNames: " + servidor.AS_GetProviderNames());
+            int registros;
+            object parametros = DBNull.Value;
+            object propietario = null;
+            object filas = servidor.AS_GetRecords("Empleados", -1, out registros, 0, null, ref parametros, ref propietario);
+            Console.WriteLine("AS_GetRecords: " + registros + " " + string.Join(",", (object[])filas));
+            servidor.Dispose();
+        }
+    }
+}
