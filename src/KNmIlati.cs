@@ -601,9 +601,9 @@ namespace KNmIlatiBD
         private void InicializaServer()
         {
             Set_Appserver(g_valueA, g_valueB);
-            // A login result of 1 is treated as failure and its error text becomes the COM error,
-            // so the retried call never runs.
-            if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
+            // A login result of 0 is a failure and its error text becomes the COM error, so the
+            // retried call runs only after a successful login.
+            if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 0)
             {
                 throw new System.Runtime.InteropServices.COMException(g_Txterror);
             }

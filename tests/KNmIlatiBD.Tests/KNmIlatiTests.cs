@@ -160,6 +160,20 @@ namespace KNmIlatiBD.Tests
         }
 
         [Fact]
+        public void LlamadaConReintento_TrasReinicio_ReconectaYResponde()
+        {
+            using (ServidorPrueba servidor = new ServidorPrueba())
+            {
+                KNmIlati cliente = servidor.Conectar();
+                servidor.Reiniciar();
+                object datos;
+                string error;
+                Assert.Equal(1, cliente.EjecutarSQL(new object[] { "DELETE FROM t" }, out datos, out error));
+                Assert.Equal(new object[] { "DELETE FROM t" }, (object[])datos);
+            }
+        }
+
+        [Fact]
         public void FallaDelServicio_LlegaComoCOMExceptionConSuTexto()
         {
             using (ServidorPrueba servidor = new ServidorPrueba())
