@@ -187,8 +187,8 @@ namespace KNmIlatiBD.Tests
         [Fact]
         public void LlamadaAntesDeSetAppserver_FallaComoCOMException()
         {
-            KNmIlati servidor = new KNmIlati();
-            Assert.Throws<COMException>(() => servidor.BuscarFechaServidor());
+            KNmIlati cliente = new KNmIlati();
+            Assert.Throws<COMException>(() => cliente.BuscarFechaServidor());
         }
 
         [Fact]
