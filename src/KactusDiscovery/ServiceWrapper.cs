@@ -52,10 +52,7 @@ namespace KactusDiscovery
         public override XmlObjectSerializer CreateSerializer(Type type, string name, string ns, IList<Type> knownTypes)
         {
             List<Type> tipos = new List<Type>(operacion.KnownTypes);
-            if (knownTypes != null)
-            {
-                tipos.AddRange(knownTypes);
-            }
+            tipos.AddRange(knownTypes);
             return base.CreateSerializer(type, name, ns, tipos);
         }
     }
