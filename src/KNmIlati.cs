@@ -14,14 +14,18 @@ namespace KNmIlatiBD
     public class KNmIlati : IKNmIlati, Midas.IAppServer, IDisposable
     {
         /// <summary>
-        /// The update is retried once after a reconnect on a communication error or timeout. A
-        /// second failure inside a catch block escapes as the raw exception, not as a COMException.
+        /// The update is retried once after a reconnect on a communication error, or on a timeout
+        /// that comes before the operation timeout has run out, as Mono reports a dropped
+        /// connection. After a full timeout the server may already have applied it, so the channel
+        /// is rebuilt and the timeout reaches the caller as a COMException. A second failure inside
+        /// a catch block escapes as the raw exception, not as a COMException.
         /// </summary>
         public object
             AS_ApplyUpdates(string ProviderName,
             object Delta, int MaxErrors,
             out int ErrorCount, ref object OwnerData)
         {
+            DateTime inicio = DateTime.Now;
             try
             {
                 object response = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
@@ -49,7 +53,12 @@ namespace KNmIlatiBD
             }
             catch (TimeoutException timeoutException)
             {
+                bool vencido = DateTime.Now - inicio >= ((IContextChannel)com).OperationTimeout;
                 InicializaServer();
+                if (vencido)
+                {
+                    throw new System.Runtime.InteropServices.COMException(timeoutException.GetType().FullName + timeoutException.Message);
+                }
                 object response = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 if(response == null)
                 {
@@ -468,6 +477,7 @@ namespace KNmIlatiBD
 
         public int EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError)
         {
+            DateTime inicio = DateTime.Now;
             try
             {
                 object[] tmp_data_in = (object[])pDataIN;
@@ -491,7 +501,15 @@ namespace KNmIlatiBD
             }
             catch (TimeoutException timeoutException)
             {
+                // A statement whose reply did not come within the operation timeout may have run
+                // on the server, so it is not sent again. Mono reports a dropped connection as a
+                // timeout at once; that statement never reached the server and is sent again.
+                bool vencido = DateTime.Now - inicio >= ((IContextChannel)com).OperationTimeout;
                 InicializaServer();
+                if (vencido)
+                {
+                    throw new System.Runtime.InteropServices.COMException(timeoutException.GetType().FullName + "  " + timeoutException.Message);
+                }
                 object[] tmp_data_in = (object[])pDataIN;
                 object[] tmp_data_out;
                 int result = com.EjecutarSQL(tmp_data_in, out tmp_data_out, out pStError);
@@ -617,8 +635,12 @@ namespace KNmIlatiBD
         {
             g_valueA = valueA;
             g_valueB = valueB;
-            // The old channel is replaced without being closed, so each reconnect leaves the
-            // previous one to WCF.
+            // The old channel is aborted before it is replaced, so a reconnect leaves no channel
+            // open behind it.
+            if (this.com != null)
+            {
+                ((IClientChannel)this.com).Abort();
+            }
             KactusDiscovery.ServiceWrapper<ServiceReference.IKNmIlatiWCF> service = new KactusDiscovery.ServiceWrapper<ServiceReference.IKNmIlatiWCF>(valueA, valueB);
             this.com = service.Channel;
         }

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Runtime.InteropServices;
+using System.Text.RegularExpressions;
 using KNmIlatiBD;
 using Xunit;
 
@@ -49,6 +50,8 @@ namespace KNmIlatiBD.Tests
                 cliente.AS_Execute("Empleados", "Ana", ref parametros, ref propietario);
                 Assert.Equal(2, parametros);
                 Assert.Equal(3, cliente.AS_GetParams("Empleados", ref propietario));
+                string registro = ServidorPrueba.Demorar((KNmIlati)cliente, "AS_ApplyUpdates", () => Assert.Throws<COMException>(() => cliente.AS_ApplyUpdates("Empleados", new object[] { "Zoe" }, 0, out cuenta, ref propietario)));
+                Assert.Single(Regex.Matches(registro, "AS_ApplyUpdates"));
             }
         }
 
@@ -134,11 +137,14 @@ namespace KNmIlatiBD.Tests
         {
             using (ServidorPrueba servidor = new ServidorPrueba())
             {
+                KNmIlati cliente = servidor.Conectar();
                 object datos;
                 string error;
-                Assert.Equal(1, servidor.Conectar().EjecutarSQL(new object[] { "UPDATE t SET a = 1" }, out datos, out error));
+                Assert.Equal(1, cliente.EjecutarSQL(new object[] { "UPDATE t SET a = 1" }, out datos, out error));
                 Assert.Equal(new object[] { "UPDATE t SET a = 1" }, (object[])datos);
                 Assert.Equal("", error);
+                string registro = ServidorPrueba.Demorar(cliente, "EjecutarSQL", () => Assert.Throws<COMException>(() => cliente.EjecutarSQL(new object[] { "DELETE FROM t" }, out datos, out error)));
+                Assert.Single(Regex.Matches(registro, "EjecutarSQL"));
             }
         }
 
@@ -170,6 +176,10 @@ namespace KNmIlatiBD.Tests
                 string error;
                 Assert.Equal(1, cliente.EjecutarSQL(new object[] { "DELETE FROM t" }, out datos, out error));
                 Assert.Equal(new object[] { "DELETE FROM t" }, (object[])datos);
+                servidor.Reiniciar();
+                object propietario = null;
+                int cuenta;
+                Assert.Equal(DBNull.Value, cliente.AS_ApplyUpdates("Cargos", new object[] { "Jefe" }, 0, out cuenta, ref propietario));
             }
         }
 

@@ -1,7 +1,10 @@
 using System;
+using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.ServiceModel;
+using System.Threading;
 using AppServer;
 
 
@@ -41,9 +44,54 @@ namespace KNmIlatiBD.Tests
             return cliente;
         }
 
+        /// <summary>
+        /// Runs the call while the client waits one second for a reply and the server takes two
+        /// to log the operation, so the server runs the call after the client has given up on it.
+        /// Returns the server's log.
+        /// </summary>
+        public static string Demorar(KNmIlati cliente, string operacion, Action llamada)
+        {
+            object canal = typeof(KNmIlati).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(cliente);
+            ((IContextChannel)canal).OperationTimeout = TimeSpan.FromSeconds(1);
+            TextWriter consola = Console.Out;
+            ConsolaLenta salida = new ConsolaLenta(operacion);
+            Console.SetOut(salida);
+            try
+            {
+                llamada();
+            }
+            finally
+            {
+                Console.SetOut(consola);
+            }
+            return salida.ToString();
+        }
+
         public void Dispose()
         {
             host.Abort();
+        }
+    }
+
+    /// <summary>
+    /// The server's console during Demorar: the operation's first line takes two seconds.
+    /// </summary>
+    class ConsolaLenta : StringWriter
+    {
+        private string operacion;
+
+        public ConsolaLenta(string operacion)
+        {
+            this.operacion = operacion;
+        }
+
+        public override void WriteLine(string valor)
+        {
+            if (valor.StartsWith(operacion) && !ToString().Contains(operacion))
+            {
+                Thread.Sleep(2000);
+            }
+            base.WriteLine(valor);
         }
     }
 }
