@@ -37,9 +37,9 @@ namespace KNmIlatiBD
                 }
                 return response;
             }
-            catch (System.ServiceModel.FaultException faulteException)
+            catch (System.ServiceModel.FaultException faultException)
             {
-                throw new System.Runtime.InteropServices.COMException(faulteException.Message);
+                throw new System.Runtime.InteropServices.COMException(faultException.Message);
             }            
             catch (System.ServiceModel.CommunicationException commException)
             {
@@ -106,9 +106,9 @@ namespace KNmIlatiBD
                 Params = "";
                 return response;
             }
-            catch (System.ServiceModel.FaultException faulteException)
+            catch (System.ServiceModel.FaultException faultException)
             {
-                throw new System.Runtime.InteropServices.COMException(faulteException.Message);
+                throw new System.Runtime.InteropServices.COMException(faultException.Message);
             }            
             catch (System.ServiceModel.CommunicationException commException)
             {
@@ -151,9 +151,9 @@ namespace KNmIlatiBD
             {
                 return com.AS_DataRequest(ProviderName, x);
             }
-            catch (System.ServiceModel.FaultException faulteException)
+            catch (System.ServiceModel.FaultException faultException)
             {
-                throw new System.Runtime.InteropServices.COMException(faulteException.Message);
+                throw new System.Runtime.InteropServices.COMException(faultException.Message);
             }            
             catch (System.ServiceModel.CommunicationException commException)
             {
@@ -176,9 +176,9 @@ namespace KNmIlatiBD
             {
                 return com.AS_GetProviderNames();
             }
-            catch (System.ServiceModel.FaultException faulteException)
+            catch (System.ServiceModel.FaultException faultException)
             {
-                throw new System.Runtime.InteropServices.COMException(faulteException.Message);
+                throw new System.Runtime.InteropServices.COMException(faultException.Message);
             }            
             catch (System.ServiceModel.CommunicationException commException)
             {
@@ -201,9 +201,9 @@ namespace KNmIlatiBD
             {
                 return com.AS_GetParams(ProviderName, ref OwnerData);
             }
-            catch (System.ServiceModel.FaultException faulteException)
+            catch (System.ServiceModel.FaultException faultException)
             {
-                throw new System.Runtime.InteropServices.COMException(faulteException.Message);
+                throw new System.Runtime.InteropServices.COMException(faultException.Message);
             }            
             catch (System.ServiceModel.CommunicationException commException)
             {
@@ -228,9 +228,9 @@ namespace KNmIlatiBD
             {
                 return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
             }
-            catch (FaultException faulteException)
+            catch (FaultException faultException)
             {
-                throw new System.Runtime.InteropServices.COMException(faulteException.Message);
+                throw new System.Runtime.InteropServices.COMException(faultException.Message);
             }
             catch (CommunicationException commException)
             {
@@ -254,9 +254,9 @@ namespace KNmIlatiBD
                 com.AS_Execute(ProviderName, CommandText, ref Params, ref OwnerData);
                 return;
             }
-            catch (FaultException faulteException)
+            catch (FaultException faultException)
             {
-                throw new System.Runtime.InteropServices.COMException(faulteException.Message);
+                throw new System.Runtime.InteropServices.COMException(faultException.Message);
             }
             catch (CommunicationException commException)
             {
@@ -286,9 +286,9 @@ namespace KNmIlatiBD
                 p_data_out = tmp_data_out;
                 return result;
             }
-            catch (FaultException faulteException)
+            catch (FaultException faultException)
             {
-                throw new System.Runtime.InteropServices.COMException(faulteException.Message);
+                throw new System.Runtime.InteropServices.COMException(faultException.Message);
             }
             catch (CommunicationException commException)
             {
@@ -329,9 +329,9 @@ namespace KNmIlatiBD
                 pDataOUT = tmp_data_out;
                 return result;
             }
-            catch (FaultException faulteException)
+            catch (FaultException faultException)
             {
-                throw new System.Runtime.InteropServices.COMException(faulteException.Message);
+                throw new System.Runtime.InteropServices.COMException(faultException.Message);
             }
             catch (CommunicationException commException)
             {
@@ -353,9 +353,9 @@ namespace KNmIlatiBD
             {
                 return com.BuscarFechaServidor();
             }
-            catch (FaultException faulteException)
+            catch (FaultException faultException)
             {
-                throw new System.Runtime.InteropServices.COMException(faulteException.Message);
+                throw new System.Runtime.InteropServices.COMException(faultException.Message);
             }
             catch (CommunicationException commException)
             {
@@ -379,9 +379,9 @@ namespace KNmIlatiBD
             {
                 com.ActualizarSalidas(pStCodProg);
             }
-            catch (FaultException faulteException)
+            catch (FaultException faultException)
             {
-                throw new System.Runtime.InteropServices.COMException(faulteException.Message);
+                throw new System.Runtime.InteropServices.COMException(faultException.Message);
             }
             catch (CommunicationException commException)
             {
@@ -406,9 +406,9 @@ namespace KNmIlatiBD
                 com.BuscarPathProgramaArreglo(tmp_arr_programa, pStParams, pStTipUsua, pStCodUsua, out tmp_data_out);
                 pDataOUT = tmp_data_out;
             }
-            catch (FaultException faulteException)
+            catch (FaultException faultException)
             {
-                throw new System.Runtime.InteropServices.COMException(faulteException.Message);
+                throw new System.Runtime.InteropServices.COMException(faultException.Message);
             }
             catch (CommunicationException commException)
             {
@@ -432,9 +432,9 @@ namespace KNmIlatiBD
                 int result = com.GenerarRMT(tmp_data_in);
                 return result;
             }
-            catch (FaultException faulteException)
+            catch (FaultException faultException)
             {
-                throw new System.Runtime.InteropServices.COMException(faulteException.Message);
+                throw new System.Runtime.InteropServices.COMException(faultException.Message);
             }
             catch (CommunicationException commException)
             {
@@ -457,9 +457,9 @@ namespace KNmIlatiBD
                 object[] tmp_data_in = (object[])pDataIN;
                 com.AsignaEmpresa(tmp_data_in);
             }
-            catch (FaultException faulteException)
+            catch (FaultException faultException)
             {
-                throw new System.Runtime.InteropServices.COMException(faulteException.Message);
+                throw new System.Runtime.InteropServices.COMException(faultException.Message);
             }
             catch (CommunicationException commException)
             {
@@ -486,9 +486,9 @@ namespace KNmIlatiBD
                 pDataOUT = tmp_data_out;
                 return result;
             }
-            catch (FaultException faulteException)
+            catch (FaultException faultException)
             {
-                throw new System.Runtime.InteropServices.COMException(faulteException.Message);
+                throw new System.Runtime.InteropServices.COMException(faultException.Message);
             }
             catch (CommunicationException commException)
             {
@@ -532,9 +532,9 @@ namespace KNmIlatiBD
                 pDataOut = tmp_data_out;
                 return result;
             }
-            catch (FaultException faulteException)
+            catch (FaultException faultException)
             {
-                throw new System.Runtime.InteropServices.COMException(faulteException.Message);
+                throw new System.Runtime.InteropServices.COMException(faultException.Message);
             }
             catch (CommunicationException commException)
             {
@@ -564,9 +564,9 @@ namespace KNmIlatiBD
                 pDataOut = tmp_data_out;
                 return result;
             }
-            catch (FaultException faulteException)
+            catch (FaultException faultException)
             {
-                throw new System.Runtime.InteropServices.COMException(faulteException.Message);
+                throw new System.Runtime.InteropServices.COMException(faultException.Message);
             }
             catch (CommunicationException commException)
             {
