@@ -88,19 +88,19 @@ namespace KNmIlatiBD
             {
                 Params = "";
             }
-            object[] x;
+            object[] paramsIn;
             if ((Params is object[]) && !(Params is System.DBNull))
             {
-                x = (object[])Params;
+                paramsIn = (object[])Params;
             }
             else
             {
-                x = new object[1];
-                x[0] = Params;
+                paramsIn = new object[1];
+                paramsIn[0] = Params;
             }
             try
             {
-                object response = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref x, ref OwnerData);
+                object response = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref paramsIn, ref OwnerData);
                 // Params is cleared to "" after the call and is never set to the array the service
                 // returned. COM callers therefore never see returned parameter values.
                 Params = "";
@@ -113,14 +113,14 @@ namespace KNmIlatiBD
             catch (System.ServiceModel.CommunicationException commException)
             {
                 InicializaServer();
-                object response = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref x, ref OwnerData);
+                object response = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref paramsIn, ref OwnerData);
                 Params = "";
                 return response;
             }
             catch (TimeoutException timeoutException)
             {
                 InicializaServer();
-                object response = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref x, ref OwnerData);
+                object response = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref paramsIn, ref OwnerData);
                 Params = "";
                 return response;
             }
@@ -137,19 +137,19 @@ namespace KNmIlatiBD
         /// </summary>
         public object AS_DataRequest(string ProviderName, object Data)
         {
-            object[] x;
+            object[] dataIn;
             if (!(Data is System.DBNull))
             {
-                x = (object[])Data;
+                dataIn = (object[])Data;
             }
             else
             {
-                x = new object[1];
-                x[0] = "";
+                dataIn = new object[1];
+                dataIn[0] = "";
             }
             try
             {
-                return com.AS_DataRequest(ProviderName, x);
+                return com.AS_DataRequest(ProviderName, dataIn);
             }
             catch (System.ServiceModel.FaultException faultException)
             {
@@ -158,7 +158,7 @@ namespace KNmIlatiBD
             catch (System.ServiceModel.CommunicationException commException)
             {
                 InicializaServer();
-                return com.AS_DataRequest(ProviderName, x);
+                return com.AS_DataRequest(ProviderName, dataIn);
             }
             catch (TimeoutException timeoutException)
             {
