@@ -162,7 +162,7 @@ namespace KNmIlatiBD
             }
             catch (TimeoutException timeoutException)
             {
-                throw new System.Runtime.InteropServices.COMException(timeoutException.GetType().FullName + Message);
+                throw new System.Runtime.InteropServices.COMException(timeoutException.GetType().FullName + MensajeInactividad);
             }
             catch (Exception exception)
             {
@@ -187,7 +187,7 @@ namespace KNmIlatiBD
             }
             catch (TimeoutException timeoutException)
             {
-                throw new System.Runtime.InteropServices.COMException(timeoutException.GetType().FullName + Message);
+                throw new System.Runtime.InteropServices.COMException(timeoutException.GetType().FullName + MensajeInactividad);
             }
             catch (Exception exception)
             {
@@ -212,7 +212,7 @@ namespace KNmIlatiBD
             }
             catch (TimeoutException timeoutException)
             {
-                throw new System.Runtime.InteropServices.COMException(timeoutException.GetType().FullName + Message);
+                throw new System.Runtime.InteropServices.COMException(timeoutException.GetType().FullName + MensajeInactividad);
             }
             catch (Exception exception)
             {
@@ -239,7 +239,7 @@ namespace KNmIlatiBD
             }
             catch (TimeoutException timeoutException)
             {
-                throw new System.Runtime.InteropServices.COMException(timeoutException.GetType().FullName + Message);
+                throw new System.Runtime.InteropServices.COMException(timeoutException.GetType().FullName + MensajeInactividad);
             }
             catch (Exception exception)
             {
@@ -264,7 +264,7 @@ namespace KNmIlatiBD
             }
             catch (TimeoutException timeoutException)
             {
-                throw new System.Runtime.InteropServices.COMException(timeoutException.GetType().FullName + Message);
+                throw new System.Runtime.InteropServices.COMException(timeoutException.GetType().FullName + MensajeInactividad);
             }
             catch (Exception exception)
             {
@@ -335,11 +335,11 @@ namespace KNmIlatiBD
             }
             catch (CommunicationException commException)
             {
-                throw new System.Runtime.InteropServices.COMException(commException.GetType().FullName + Message);
+                throw new System.Runtime.InteropServices.COMException(commException.GetType().FullName + MensajeInactividad);
             }
             catch (TimeoutException timeoutException)
             {
-                throw new System.Runtime.InteropServices.COMException(timeoutException.GetType().FullName + Message);
+                throw new System.Runtime.InteropServices.COMException(timeoutException.GetType().FullName + MensajeInactividad);
             }
             catch (Exception exception)
             {
@@ -361,11 +361,11 @@ namespace KNmIlatiBD
             {
                 // Two spaces separate the type name from the message in this and the following
                 // methods. The methods above join them with no separator.
-                throw new System.Runtime.InteropServices.COMException(commException.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(commException.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (TimeoutException timeoutException)
             {
-                throw new System.Runtime.InteropServices.COMException(timeoutException.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(timeoutException.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (Exception exception)
             {
@@ -385,11 +385,11 @@ namespace KNmIlatiBD
             }
             catch (CommunicationException commException)
             {
-                throw new System.Runtime.InteropServices.COMException(commException.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(commException.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (TimeoutException timeoutException)
             {
-                throw new System.Runtime.InteropServices.COMException(timeoutException.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(timeoutException.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (Exception exception)
             {
@@ -412,11 +412,11 @@ namespace KNmIlatiBD
             }
             catch (CommunicationException commException)
             {
-                throw new System.Runtime.InteropServices.COMException(commException.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(commException.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (TimeoutException timeoutException)
             {
-                throw new System.Runtime.InteropServices.COMException(timeoutException.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(timeoutException.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (Exception exception)
             {
@@ -438,11 +438,11 @@ namespace KNmIlatiBD
             }
             catch (CommunicationException commException)
             {
-                throw new System.Runtime.InteropServices.COMException(commException.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(commException.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (TimeoutException timeoutException)
             {
-                throw new System.Runtime.InteropServices.COMException(timeoutException.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(timeoutException.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (Exception exception)
             {
@@ -463,11 +463,11 @@ namespace KNmIlatiBD
             }
             catch (CommunicationException commException)
             {
-                throw new System.Runtime.InteropServices.COMException(commException.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(commException.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (TimeoutException timeoutException)
             {
-                throw new System.Runtime.InteropServices.COMException(timeoutException.GetType().FullName + "  " + Message);
+                throw new System.Runtime.InteropServices.COMException(timeoutException.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (Exception exception)
             {
@@ -602,7 +602,7 @@ namespace KNmIlatiBD
         /// This is the fixed inactivity text that callers see on communication errors or timeouts
         /// that are not retried.
         /// </summary>
-        private string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
+        private string MensajeInactividad = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
 
         /// <summary>
         /// The object has no channel until Set_Appserver runs, so every remote call made before
