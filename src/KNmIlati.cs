@@ -252,7 +252,6 @@ namespace KNmIlatiBD
             try
             {
                 com.AS_Execute(ProviderName, CommandText, ref Params, ref OwnerData);
-                return;
             }
             catch (FaultException faultException)
             {
@@ -280,9 +279,8 @@ namespace KNmIlatiBD
                 // what the client sent. If no login has run yet, g_data_in is null and the replay
                 // sends a null array.
                 g_data_in = p_data_in;
-                object[] tmp_data_in = (object[])p_data_in;
                 object[] tmp_data_out;
-                int result = com.ProgramLogin(tmp_data_in, out tmp_data_out, out p_txtError);
+                int result = com.ProgramLogin((object[])p_data_in, out tmp_data_out, out p_txtError);
                 p_data_out = tmp_data_out;
                 return result;
             }
@@ -401,9 +399,8 @@ namespace KNmIlatiBD
         {
             try
             {
-                object[] tmp_arr_programa = (object[])pArrPrograma;
                 object[] tmp_data_out;
-                com.BuscarPathProgramaArreglo(tmp_arr_programa, pStParams, pStTipUsua, pStCodUsua, out tmp_data_out);
+                com.BuscarPathProgramaArreglo((object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out tmp_data_out);
                 pDataOUT = tmp_data_out;
             }
             catch (FaultException faultException)
@@ -428,9 +425,7 @@ namespace KNmIlatiBD
         {
             try
             {
-                object[] tmp_data_in = (object[])pDataIN;
-                int result = com.GenerarRMT(tmp_data_in);
-                return result;
+                return com.GenerarRMT((object[])pDataIN);
             }
             catch (FaultException faultException)
             {
@@ -454,8 +449,7 @@ namespace KNmIlatiBD
         {
             try
             {
-                object[] tmp_data_in = (object[])pDataIN;
-                com.AsignaEmpresa(tmp_data_in);
+                com.AsignaEmpresa((object[])pDataIN);
             }
             catch (FaultException faultException)
             {
@@ -480,9 +474,8 @@ namespace KNmIlatiBD
             DateTime inicio = DateTime.Now;
             try
             {
-                object[] tmp_data_in = (object[])pDataIN;
                 object[] tmp_data_out;
-                int result = com.EjecutarSQL(tmp_data_in, out tmp_data_out, out pStError);
+                int result = com.EjecutarSQL((object[])pDataIN, out tmp_data_out, out pStError);
                 pDataOUT = tmp_data_out;
                 return result;
             }
@@ -493,9 +486,8 @@ namespace KNmIlatiBD
             catch (CommunicationException commException)
             {
                 InicializaServer();
-                object[] tmp_data_in = (object[])pDataIN;
                 object[] tmp_data_out;
-                int result = com.EjecutarSQL(tmp_data_in, out tmp_data_out, out pStError);
+                int result = com.EjecutarSQL((object[])pDataIN, out tmp_data_out, out pStError);
                 pDataOUT = tmp_data_out;
                 return result;
             }
@@ -510,9 +502,8 @@ namespace KNmIlatiBD
                 {
                     throw new System.Runtime.InteropServices.COMException(timeoutException.GetType().FullName + "  " + timeoutException.Message);
                 }
-                object[] tmp_data_in = (object[])pDataIN;
                 object[] tmp_data_out;
-                int result = com.EjecutarSQL(tmp_data_in, out tmp_data_out, out pStError);
+                int result = com.EjecutarSQL((object[])pDataIN, out tmp_data_out, out pStError);
                 pDataOUT = tmp_data_out;
                 return result;
             }
@@ -526,9 +517,8 @@ namespace KNmIlatiBD
         {
             try
             {
-                object[] tmp_data_in = (object[])pDataIn;
                 object[] tmp_data_out;
-                int result = com.Procesar(tmp_data_in, out tmp_data_out, out pStError);
+                int result = com.Procesar((object[])pDataIn, out tmp_data_out, out pStError);
                 pDataOut = tmp_data_out;
                 return result;
             }
@@ -558,9 +548,8 @@ namespace KNmIlatiBD
         {
             try
             {
-                object[] tmp_data_in = (object[])pDataIn;
                 object[] tmp_data_out;
-                int result = com.Progreso(tmp_data_in, out tmp_data_out, out pStError);
+                int result = com.Progreso((object[])pDataIn, out tmp_data_out, out pStError);
                 pDataOut = tmp_data_out;
                 return result;
             }
@@ -571,18 +560,16 @@ namespace KNmIlatiBD
             catch (CommunicationException commException)
             {
                 InicializaServer();
-                object[] tmp_data_in = (object[])pDataIn;
                 object[] tmp_data_out;
-                int result = com.Progreso(tmp_data_in, out tmp_data_out, out pStError);
+                int result = com.Progreso((object[])pDataIn, out tmp_data_out, out pStError);
                 pDataOut = tmp_data_out;
                 return result;
             }
             catch (TimeoutException timeoutException)
             {
                 InicializaServer();
-                object[] tmp_data_in = (object[])pDataIn;
                 object[] tmp_data_out;
-                int result = com.Progreso(tmp_data_in, out tmp_data_out, out pStError);
+                int result = com.Progreso((object[])pDataIn, out tmp_data_out, out pStError);
                 pDataOut = tmp_data_out;
                 return result;
             }
@@ -641,8 +628,7 @@ namespace KNmIlatiBD
             {
                 ((IClientChannel)this.com).Abort();
             }
-            KactusDiscovery.ServiceWrapper<ServiceReference.IKNmIlatiWCF> service = new KactusDiscovery.ServiceWrapper<ServiceReference.IKNmIlatiWCF>(valueA, valueB);
-            this.com = service.Channel;
+            this.com = new KactusDiscovery.ServiceWrapper<ServiceReference.IKNmIlatiWCF>(valueA, valueB).Channel;
         }
 
         private void OnChannelFaulted(object sender, EventArgs e)
